@@ -4,7 +4,7 @@ namespace CoH2ReplayTools.Parser
     /// Values are implicit, counting from 0 in declaration order; command byte 0 and the
     /// definitions file's type column are both cast straight to this enum. Inserting or reordering
     /// members shifts every later value. PCMD_ConstructStructure is 63, SCMD_Move 78,
-    /// CMD_BuildSquad 112 and the last member 129. A byte above 129 becomes an unnamed value that
+    /// CMD_BuildSquad 112 and the last member 131. A byte above 131 becomes an unnamed value that
     /// prints as a number.
     /// </summary>
     public enum CommandType
@@ -138,7 +138,9 @@ namespace CoH2ReplayTools.Parser
         CMD_ToggleSelectionInControlGroups,
         CMD_ToggleActionFromSelection,
         CMD_TogglePauseProduction,
-        CMD_OverrideBuildingFormationArrivalFacing
+        CMD_OverrideBuildingFormationArrivalFacing,
+        PCMD_SetCommander,
+        PCMD_Ability
 
     }
 }

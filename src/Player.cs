@@ -1,0 +1,9 @@
+namespace CoH2ReplayTools.Parser
+{
+    /// <summary>
+    /// replay player
+    /// </summary>
+    public class Player
+    {
+    }
+}
