@@ -19,7 +19,7 @@ namespace CoH2ReplayTools.Parser
         {           
             items = new List<BluePrint>();
             
-            StreamReader reader = new StreamReader(defFileName);
+            using StreamReader reader = new StreamReader(defFileName);
             string line;
             while( (line = reader.ReadLine()) != null)
             {
