@@ -126,8 +126,7 @@ namespace CoH2ReplayTools.Parser
                     case CommandType.PCMD_ConstructStructure:
                     case CommandType.PCMD_Ability:
                     case CommandType.PCMD_SetCommander: 
-                        string result = BluePrints.find(type, id).ToString();
-                        return result;
+                        return BluePrints.find(type, id).ToString();
                 }
 
                 return string.Empty;
@@ -144,8 +143,7 @@ namespace CoH2ReplayTools.Parser
         {
             get
             {
-                string result = type.ToString();  
-                return result;
+                return type.ToString();
             }
         } 
         #endregion
@@ -312,8 +310,7 @@ namespace CoH2ReplayTools.Parser
                 case CommandType.PCMD_ConstructStructure:
                 case CommandType.PCMD_Ability:
                 case CommandType.PCMD_SetCommander:
-                    uint key = id;
-                    msg += $" ;'({key:x});{text}";
+                    msg += $" ;'({id:x});{text}";
                     break;
                 default:
                     msg += ";;";

@@ -26,9 +26,8 @@ namespace CoH2ReplayTools.Parser
 
         public static string byKey(CommandType ct)
         {
-            string result = String.Empty;
             // Types without a group yield String.Empty.
-            return map.TryGetValue(ct, out result) ? result : String.Empty;
+            return map.TryGetValue(ct, out string result) ? result : String.Empty;
         }
 
         public static CommandType byValue(string value)
