@@ -210,7 +210,7 @@ namespace CoH2ReplayTools.Parser
             switch (type)
             {
                 case CommandType.SCMD_Move:
-                    if (validateLocation(0x0c))
+                    if (validateLocation(12))
                         offset = 13;
                     else if(validateLocation(16)) 
                         offset = 17;
@@ -218,12 +218,12 @@ namespace CoH2ReplayTools.Parser
 
                 case CommandType.CMD_RallyPoint:
                 case CommandType.CMD_UnloadSquads:
-                    if (validateLocation(0x0c))
+                    if (validateLocation(12))
                         offset = 13;
                     break;
 
                 case CommandType.SCMD_AttackMove:
-                    if (validateLocation(0x0c))
+                    if (validateLocation(12))
                         offset = 13;
                     else if (validateLocation(16))
                         offset = 17;
