@@ -48,7 +48,7 @@ namespace CoH2ReplayTools.Parser.Tests
     }
 
     /// <summary>
-    /// J1: load definitions and name a command.
+    /// Load definitions and name a command.
     /// </summary>
     public class BluePrintsTests
     {
@@ -94,7 +94,7 @@ namespace CoH2ReplayTools.Parser.Tests
     }
 
     /// <summary>
-    /// J2: map command types to groups.
+    /// Map command types to groups.
     /// </summary>
     public class CommandTypeMapTests
     {
@@ -116,7 +116,7 @@ namespace CoH2ReplayTools.Parser.Tests
     }
 
     /// <summary>
-    /// J3: decode a raw command; J4: describe it.
+    /// Decode a raw command and describe it.
     /// </summary>
     public class CommandTests
     {
@@ -183,7 +183,7 @@ namespace CoH2ReplayTools.Parser.Tests
     }
 
     /// <summary>
-    /// J5: hold a replay.
+    /// Hold a replay.
     /// </summary>
     public class ReplayTests
     {
